@@ -128,7 +128,7 @@ namespace XmlCommunicator
         public XmlPrintArgs()
         {
             Records = new List<Record>();
-            PrintTo = XmlCommunicator.Print.Printer;
+            PrintTo = Print.Printer;
         }
         public void AddRecords(int classNumber, IEnumerable<int> records)
         {

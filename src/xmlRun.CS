@@ -59,7 +59,11 @@ namespace XmlCommunicator
             this._Params = args.Parametry;
             this._StoredParams = args.StoredParams;
             if (args.UserData.Count > 0)
-                this._Userdata.AddRange(args.UserData);
+            {
+                List<DataTable> selected = string.IsNullOrEmpty(args.SelectName) ? args.UserData
+                    : args.UserData.FindAll(delegate(DataTable dt) { return dt.TableName == args.SelectName; });
+                this._Userdata.AddRange(selected.Count > 0 ? selected : args.UserData.GetRange(0, 1));
+            }
             foreach (int SubjectID in args.SubjectID)
             {
                 this.Records.Add(new Record(args.ClassID, SubjectID));

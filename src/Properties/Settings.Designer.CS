@@ -374,4 +374,43 @@ namespace XmlCommunicator.WsServiceGate
             }
         }
     }
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.9037.0")]
+    public delegate void LogOnCompletedEventHandler(object sender, LogOnCompletedEventArgs e);
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.9037.0")]
+    public delegate void ProcessXmlCompletedEventHandler(object sender, ProcessXmlCompletedEventArgs e);
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.9037.0")]
+    public delegate void LogOffCompletedEventHandler(object sender, LogOffCompletedEventArgs e);
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.9037.0")]
+    public delegate void KeepAliveCompletedEventHandler(object sender, KeepAliveCompletedEventArgs e);
+}
+
+namespace XmlCommunicator.WsData
+{
+    using System.Web.Services;
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.9037.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Web.Services.WebServiceBindingAttribute(Name = "DataSoap", Namespace = "http://erpvendor.example/webservices/")]
+    public partial class Data : global::XmlCommunicator.MySoapHttpClientProtocol
+    {
+
+        public Data()
+        {
+            this.Url = global::XmlCommunicator.Properties.Settings.Default.XmlCommunicator_WsData_Data;
+        }
+
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://erpvendor.example/webservices/GetInfo", RequestNamespace = "http://erpvendor.example/webservices/", ResponseNamespace = "http://erpvendor.example/webservices/", Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public string GetInfo(string infoType, string options)
+        {
+            object[] results = this.Invoke("GetInfo", new object[] {
+                        infoType,
+                        options});
+            return ((string)(results[0]));
+        }
+    }
 }
