@@ -43,7 +43,7 @@ namespace XmlCommunicator
                 {
                     Attributes.Add(new Attribute(el.GetAttribute("name"), el.InnerText, trigger));
                 }
-                else if (el.Name == "RELATION")
+                else
                 {
                     RelationAction action = el.HasAttribute("action")
                         ? (RelationAction)Enum.Parse(typeof(RelationAction), el.GetAttribute("action"))

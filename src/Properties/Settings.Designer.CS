@@ -390,8 +390,6 @@ namespace XmlCommunicator.WsServiceGate
 
 namespace XmlCommunicator.WsData
 {
-    using System.Web.Services;
-
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.9037.0")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
