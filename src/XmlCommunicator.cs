@@ -723,8 +723,7 @@ namespace XmlCommunicator
                                     _Xtr.MoveToAttribute("name");
                                     elname = _ConvertString(_Xtr.Value);
                                     //allowdbfrombnull; pokud neexistuje je to AllowDbNull = true
-                                    _Xtr.MoveToAttribute("msprop:AllowDBNullFromDB");
-                                    allownull = _Xtr.Value == "True";
+                                    allownull = !_Xtr.MoveToAttribute("msprop:AllowDBNullFromDB") || _Xtr.Value == "True";
                                     //nalezení typu elementu;existuje-li jeho atribut type, pak je schéma načítáno z memory
                                     //jinak je načítáno z url a element je typu restricted
                                     if (_Xtr.MoveToAttribute("type"))

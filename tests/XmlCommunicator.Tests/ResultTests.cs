@@ -74,13 +74,14 @@ namespace XmlCommunicator.Tests
             + " xmlns:msdata=\"urn:schemas-microsoft-com:xml-msdata\" xmlns:msprop=\"urn:schemas-microsoft-com:xml-msprop\">"
             + "<xs:element name=\"NewDataSet\" msdata:IsDataSet=\"true\"><xs:complexType><xs:choice minOccurs=\"0\" maxOccurs=\"unbounded\">"
             + "<xs:element name=\"Table1\"><xs:complexType><xs:sequence>"
-            + "<xs:element name=\"ID\" type=\"xs:int\" minOccurs=\"0\"/><xs:element name=\"Price\" type=\"xs:decimal\" minOccurs=\"0\"/>"
-            + "<xs:element name=\"Born\" type=\"xs:dateTime\" minOccurs=\"0\"/>"
+            + "<xs:element name=\"ID\" msprop:AllowDBNullFromDB=\"False\" type=\"xs:int\" minOccurs=\"0\"/>"
+            + "<xs:element name=\"Price\" msprop:AllowDBNullFromDB=\"False\" type=\"xs:decimal\" minOccurs=\"0\"/>"
+            + "<xs:element name=\"Born\" msprop:AllowDBNullFromDB=\"False\" type=\"xs:dateTime\" minOccurs=\"0\"/>"
             + "<xs:element name=\"Note\" msprop:AllowDBNullFromDB=\"True\" type=\"xs:string\" minOccurs=\"0\"/>"
             + "<xs:element name=\"Full_x0020_Name\" minOccurs=\"0\"><xs:simpleType><xs:restriction base=\"xs:string\"><xs:maxLength value=\"20\"/>"
             + "</xs:restriction></xs:simpleType></xs:element></xs:sequence></xs:complexType></xs:element></xs:choice></xs:complexType></xs:element>"
             + "</xs:schema>\n <Table1>\n  <ID>1</ID><Price>2,5</Price><Born>2026-01-02T00:00:00</Born><Note>n</Note><Full_x0020_Name>Jan Novak</Full_x0020_Name></Table1>"
-            + "<Table1><ID/><Price/><Born/><Note/><Full_x0020_Name/></Table1></NewDataSet>";
+            + "<Table1><ID/><Price/><Born/><Note/></Table1></NewDataSet>";
 
         [Fact]
         public void ReadToDataTableTypesColumnsAndRows()
@@ -92,9 +93,10 @@ namespace XmlCommunicator.Tests
             Assert.Equal(20, table.Columns[4].MaxLength);
             Assert.True(table.Columns["Note"].AllowDBNull);
             Assert.False(table.Columns["ID"].AllowDBNull);
+            Assert.True(table.Columns["Full Name"].AllowDBNull);
             Assert.Equal(2, table.Rows.Count);
             Assert.Equal(new object[] { 1, 2.5m, new DateTime(2026, 1, 2), "n", "Jan Novak" }, table.Rows[0].ItemArray);
-            Assert.Equal(new object[] { 0, 0m, DateTime.MinValue, DBNull.Value, "" }, table.Rows[1].ItemArray);
+            Assert.Equal(new object[] { 0, 0m, DateTime.MinValue, DBNull.Value, DBNull.Value }, table.Rows[1].ItemArray);
 
             Assert.Throws<XmlCommunicator.UnsuccessfulXmlDataException>(() => MyXmlReader.ReadToDataTable("<a><b></a>", "Table1"));
         }

@@ -387,7 +387,7 @@ namespace XmlCommunicator.Tests
 
             DataTable table = XmlCommunicator.XmlQuerySelectDT(c, 140, XmlCommunicator.XmlQuerySelectTypes.DATASET, "Name, City");
             Assert.Equal(typeof(int), table.Columns["SUBJECTID"].DataType);
-            Assert.Equal(new object[] { eva, "Eva", "" }, table.Rows[1].ItemArray);
+            Assert.Equal(new object[] { eva, "Eva", DBNull.Value }, table.Rows[1].ItemArray);
 
             text = XmlCommunicator.XmlQuerySelect(c, 140, XmlCommunicator.XmlQuerySelectTypes.DATASET, "Name,Street");
             Assert.Equal(XmlResult.ResultState.FAIL, new XmlResult(text).STATE);
