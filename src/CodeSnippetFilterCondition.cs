@@ -92,8 +92,11 @@ namespace XmlCommunicator
 		internal void WriteXML(XmlWriter w)
 		{
 			w.WriteStartElement("sortColumn");
-			w.WriteAttributeString("columnName", _ColName);
-			w.WriteAttributeString("direction", _sort == SortDirection.Ascending ? "asc" : "desc");
+			if (_ColumnIndex >= 0)
+				w.WriteAttributeString("columnIndex", _ColumnIndex.ToString());
+			else
+				w.WriteAttributeString("columnName", _ColName);
+			w.WriteAttributeString("direction", _sort == SortDirection.Descending ? "desc" : "asc");
 			w.WriteEndElement();
 		}
 	} //END class SortColumn
@@ -129,7 +132,7 @@ namespace XmlCommunicator
         {
             wr.WriteStartElement(ConditionElementName);
             wr.WriteAttributeString("operator", GetCondition());
-            wr.WriteElementString(ValueElementName, _value.ToString());
+            wr.WriteElementString(ValueElementName, Convert.ToString(_value));
             wr.WriteFullEndElement();
         }
     }

@@ -31,7 +31,7 @@ namespace XmlCommunicator
 	    private ulong _TimerTicks = 0;
 
         private string _SessionToken;
-        static private WsServiceGate.ServiceGate _ServiceGate;
+        private WsServiceGate.ServiceGate _ServiceGate;
         #endregion
 
         #region Consts & Enums
@@ -219,8 +219,14 @@ namespace XmlCommunicator
             {
                     try
                     {
+                        _ServiceGate.Credentials = _Credentials;
                         _ServiceGate.LogOff(_SessionToken);
                         _SessionToken = null;
+                        if (_Timer != null)
+                        {
+                            _Timer.Dispose();
+                            _Timer = null;
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -243,6 +249,7 @@ namespace XmlCommunicator
             int ret = 0;
             try
             {
+                _ServiceGate.Credentials = _Credentials;
                 string keepAliveResult = _ServiceGate.KeepAlive(_SessionToken);
                 if (!keepAliveResult.StartsWith("ERROR:"))
                     ret = Convert.ToInt32(keepAliveResult);
@@ -270,6 +277,7 @@ namespace XmlCommunicator
         {
             try
             {
+                _ServiceGate.Credentials = _Credentials;
                 return _ServiceGate.LogOn(profile, username, password, language, options);
             }
             catch (Exception ex)
@@ -292,9 +300,10 @@ namespace XmlCommunicator
                 if (string.IsNullOrEmpty(_ServiceGate.Url) || string.IsNullOrEmpty(_SessionToken))
                     _Reconnect();
 
+                _ServiceGate.Credentials = _Credentials;
                 ret = _ServiceGate.ProcessXml(_SessionToken, inputXml);
                 //znovu se připojit, pokud session vyprší před dokončením requestu
-                if (ret.IndexOf("ERROR: ServerToClientData is null. Session") > 0)
+                if (ret.IndexOf("ERROR: ServerToClientData is null. Session") >= 0)
                 {
                     _Reconnect();
                     ret = _ServiceGate.ProcessXml(_SessionToken, inputXml);
@@ -326,6 +335,7 @@ namespace XmlCommunicator
             try
             {
                 WsServiceGate.ServiceGate sg = new WsServiceGate.ServiceGate();
+                sg.Credentials = _Credentials;
                 sg.Url = url;
                 sg.LogOff(sessionToken);
             }
@@ -364,7 +374,7 @@ namespace XmlCommunicator
                                     dataURL, ret), null);
                 }
                 if (ret == "")
-                    ret = url;
+                    ret = dataURL.Remove(dataURL.LastIndexOf('/'));
 
                 return ret;
             }
@@ -436,8 +446,6 @@ namespace XmlCommunicator
                 if (string.IsNullOrEmpty(value) || _config_domain != value)
                 {
                     _Credentials = null;
-                    if (_ServiceGate != null)
-                        _ServiceGate.Credentials = _Credentials;
                 }
                 _config_domain = value;
             }
@@ -530,7 +538,16 @@ namespace XmlCommunicator
         private void _Timer_Tick(object stateInfo)
         {
             if (_TimerTicks == (ulong)_CasOdpojeniMin*12)
-                Disconnect();
+            {
+                //chyba odhlášení (např. výpadek sítě) nesmí z vlákna časovače ukončit proces
+                try
+                {
+                    Disconnect();
+                }
+                catch (XmlConnectorException)
+                {
+                }
+            }
             _TimerTicks++;
         }
     }

@@ -35,7 +35,7 @@ namespace ErpServer
         /// <summary>
         /// Answers one message: its name followed by RESULT, with STATE, RESULTEDRECORDS and, on failure, a DETAIL.
         /// </summary>
-        public string Process(string inputXml, bool sessionAlive)
+        public string Process(string inputXml)
         {
             XmlDocument input = new XmlDocument();
             input.LoadXml(inputXml);
@@ -47,8 +47,6 @@ namespace ErpServer
             XmlElement resulted = Add(root, "RESULTEDRECORDS");
             try
             {
-                if (!sessionAlive)
-                    throw new Failure("ERROR: ServerToClientData is null. Session does not exist or has expired.", null);
                 switch (message.Name)
                 {
                     case "INSERTUPDATE": InsertUpdate(message, resulted); break;
@@ -317,7 +315,8 @@ namespace ErpServer
             IOrderedEnumerable<XmlElement> sorted = found.OrderBy(r => 0);
             foreach (XmlElement column in message.SelectNodes("sortOrder/sortColumns/sortColumn"))
             {
-                string name = column.GetAttribute("columnName");
+                string name = column.HasAttribute("columnIndex")
+                    ? AttributeNames(message.GetAttribute("CLASSID"))[int.Parse(column.GetAttribute("columnIndex"))] : column.GetAttribute("columnName");
                 sorted = column.GetAttribute("direction") == "desc"
                     ? sorted.ThenByDescending(r => Value(r, name), comparer) : sorted.ThenBy(r => Value(r, name), comparer);
             }

@@ -25,6 +25,7 @@ namespace ErpServer
         private readonly Dictionary<string, DateTime> _Sessions = new Dictionary<string, DateTime>();
         private readonly Messages _Messages = new Messages();
         private readonly int _Port;
+        private bool _Redirect = true;
 
         public Server(int port, List<string> profiles, Dictionary<string, string> users, int minutes)
         {
@@ -40,6 +41,15 @@ namespace ErpServer
         public string BaseUrl
         {
             get { return "http://127.0.0.1:" + _Port + "/erp"; }
+        }
+
+        /// <summary>
+        /// Whether GETREDIRECTINFO names the base URL (true) or answers "" for no redirect.
+        /// </summary>
+        public bool Redirect
+        {
+            get { return _Redirect; }
+            set { _Redirect = value; }
         }
 
         public void Start()
@@ -129,7 +139,9 @@ namespace ErpServer
                 case "/erp/servicegate.asmx/LogOff":
                     return _Sessions.Remove(Get(p, "sessionToken")) ? "OK" : "ERROR: unknown session";
                 case "/erp/servicegate.asmx/ProcessXml":
-                    return _Messages.Process(Get(p, "inputXml"), Alive(Get(p, "sessionToken")));
+                    if (!Alive(Get(p, "sessionToken")))
+                        return "ERROR: ServerToClientData is null. Session does not exist or has expired.";
+                    return _Messages.Process(Get(p, "inputXml"));
                 default:
                     throw new InvalidOperationException("Unknown operation " + service + "/" + operation);
             }
@@ -140,7 +152,7 @@ namespace ErpServer
             switch (infoType)
             {
                 case "GETREDIRECTINFO":
-                    return "http://" + request.Headers["Host"] + "/erp";
+                    return _Redirect ? "http://" + request.Headers["Host"] + "/erp" : "";
                 case "GETPROFILES":
                     return string.Join(options.StartsWith("delimiter=") ? options.Substring(10) : ";", _Profiles.ToArray());
                 default:

@@ -187,6 +187,7 @@ namespace XmlCommunicator.Tests
             search.SortOrder.BrowseSortColumns.Add(new SortColumn("Qty", SortDirection.Ascending));
             search.RowFilter.Add("Name", new LikeFilterCondition(LikeOperator.Contains, "an"));
             search.RowFilter.Add("Qty", new CompareFilterCondition(CompareOperator.GreaterThan, 2));
+            search.RowFilter.Add("Note", new CompareFilterCondition());
 
             XmlElement root = Root(search);
             Assert.Equal("SEARCH", root.Name);
@@ -197,6 +198,7 @@ namespace XmlCommunicator.Tests
             Assert.Equal("asc", ((XmlElement)sort[1]).GetAttribute("direction"));
             Assert.Equal("an", root.SelectSingleNode("rowFilter/column[@name='Name']/likeCondition[@operator='Contains']/value").InnerText);
             Assert.Equal("2", root.SelectSingleNode("rowFilter/column[@name='Qty']/compareCondition[@operator='GreaterThan']/valueToCompare").InnerText);
+            Assert.Equal("", root.SelectSingleNode("rowFilter/column[@name='Note']/compareCondition[@operator='Equal']/valueToCompare").InnerText);
         }
 
         [Fact]

@@ -9,7 +9,7 @@ using XmlCommunicator;
 using XmlCommunicator.Search;
 using Xunit;
 
-// XmlConnector keeps its ServiceGate and credentials in static fields.
+// XmlConnector keeps its credentials and Domain in static fields.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace XmlCommunicator.Tests
@@ -36,6 +36,11 @@ namespace XmlCommunicator.Tests
             get { return _Server.BaseUrl; }
         }
 
+        public ErpServer.Server Server
+        {
+            get { return _Server; }
+        }
+
         public void Dispose()
         {
             _Server.Stop();
@@ -48,10 +53,12 @@ namespace XmlCommunicator.Tests
     public class ServerTests : IClassFixture<ServerFixture>
     {
         private readonly string _Url;
+        private readonly ServerFixture _Fixture;
 
         public ServerTests(ServerFixture server)
         {
             _Url = server.Url;
+            _Fixture = server;
         }
 
         private XmlConnector Connector()
@@ -87,6 +94,18 @@ namespace XmlCommunicator.Tests
             Assert.Equal(new[] { "DEMO", "TEST" }, XmlConnector.GetProfiles(active));
             Assert.Equal(new[] { "DEMO", "TEST" }, XmlConnector.GetProfiles(active + "/"));
             Assert.Throws<XmlConnector.XmlConnectorException>(() => XmlConnector.GetProfiles(_Url + "/nowhere"));
+
+            _Fixture.Server.Redirect = false;
+            try
+            {
+                XmlConnector c = new XmlConnector(_Url + "/data.asmx", "DEMO", "jan", "heslo");
+                c.Connect();
+                Assert.Equal(_Url + "/servicegate.asmx", c.ActiveServer);
+            }
+            finally
+            {
+                _Fixture.Server.Redirect = true;
+            }
         }
 
         [Fact]
@@ -100,6 +119,8 @@ namespace XmlCommunicator.Tests
             XmlConnector reused = new XmlConnector(_Url, "DEMO", "jan", "heslo", "EN", c.ActiveServer, c.SessionToken);
             reused.Connect();
             Assert.Equal(c.SessionToken, reused.SessionToken);
+            new XmlConnector(_Url + "/nowhere", "DEMO", "jan", "heslo", "EN", _Url + "/nowhere/servicegate.asmx", "dead");
+            Assert.Equal("20", c.KeepAlive());
             string old = c.SessionToken;
             c.Reconnect();
             Assert.NotEqual(old, c.SessionToken);
@@ -157,7 +178,9 @@ namespace XmlCommunicator.Tests
         {
             try
             {
+                XmlConnector early = new XmlConnector(_Url, "DEMO", "", "");
                 XmlConnector.CreateCredential("jan", "heslo", "FIRMA");
+                early.Connect();
                 Assert.Equal(XmlConnector.Authentication.Logged, XmlConnector.AuthenticationState);
                 Assert.Equal("FIRMA", ((NetworkCredential)XmlConnector.Credentials).Domain);
                 XmlConnector c = new XmlConnector(_Url, "DEMO", "nobody", "nothing");
@@ -352,9 +375,11 @@ namespace XmlCommunicator.Tests
             XmlResult result = search.Process(c);
             Assert.Equal(new object[] { b.ToString(), a.ToString(), d.ToString() }, result.ResultedRecords.ToArray());
 
-            search.SortOrder.BrowseSortColumns[0] = new SortColumn("Name", SortDirection.Ascending);
+            search.SortOrder.BrowseSortColumns[0] = new SortColumn();
+            search.SortOrder.BrowseSortColumns[0].ColumnIndex = 1;
+            search.SortOrder.BrowseSortColumns[0].Sort = SortDirection.Ascending;
             search.RowFilter["Name"] = new LikeFilterCondition(LikeOperator.DoesNotStartWith, "h");
-            Assert.Equal(new object[] { a.ToString(), d.ToString() }, search.Process(c).ResultedRecords.ToArray());
+            Assert.Equal(new object[] { d.ToString(), a.ToString() }, search.Process(c).ResultedRecords.ToArray());
         }
 
         [Fact]
