@@ -20,7 +20,7 @@ namespace XmlCommunicator
         private string _FolderName;
 
         private List<Attribute> _Attributes = new List<Attribute>();
-        private List<Relation> _Realtions = new List<Relation>();
+        private List<Relation> _Relations = new List<Relation>();
         internal Slaves _Polozky = new Slaves();
 
       
@@ -125,8 +125,8 @@ namespace XmlCommunicator
         public List<Relation> Relations
         {
           
-            get { return _Realtions; }
-            set { _Realtions = value; }
+            get { return _Relations; }
+            set { _Relations = value; }
         }
         /// <summary>
         /// kolekce entries určená pro slaves
@@ -166,7 +166,7 @@ namespace XmlCommunicator
             {
                 attr.WriteAttribute(wr);
             }
-            foreach (Relation rel in _Realtions)
+            foreach (Relation rel in _Relations)
             {
                 rel.WriteRelation(wr);
             }
