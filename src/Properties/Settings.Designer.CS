@@ -43,7 +43,6 @@ namespace XmlCommunicator.Properties
 namespace XmlCommunicator.WsServiceGate
 {
     using System;
-    using Utility = System.Web.Services.Protocols;
     using System.Diagnostics;
     using System.Web.Services;
     using System.ComponentModel;
