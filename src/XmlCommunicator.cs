@@ -91,7 +91,7 @@ namespace XmlCommunicator
         }
         #endregion
 
-        #region Public construktors and methods
+        #region Public constructors and methods
 
         /// <summary>
         /// Creates instance of XmlConnector.
