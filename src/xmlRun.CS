@@ -202,21 +202,21 @@ namespace XmlCommunicator
                             foreach (DataColumn dtc in dr.Table.Columns)
                             {
                                 if (dr.IsNull(dtc.ColumnName)) continue;
-                                string olddata;
+                                string cellText;
                                 if (dtc.DataType == typeof(DateTime) || (dtc.DataType == typeof(object) && dr[dtc.ColumnName].GetType() == typeof(DateTime)))
-                                    olddata = ((DateTime)dr[dtc.ColumnName]).ToString("yyyy-MM-dd HH:mm:ss");
+                                    cellText = ((DateTime)dr[dtc.ColumnName]).ToString("yyyy-MM-dd HH:mm:ss");
                                 else if (dtc.DataType == typeof(Decimal) || (dtc.DataType == typeof(object) && dr[dtc.ColumnName].GetType() == typeof(Decimal)))
-                                   olddata= ((Decimal)dr[dtc.ColumnName]).ToString().Replace(",", ".");
+                                   cellText= ((Decimal)dr[dtc.ColumnName]).ToString().Replace(",", ".");
                                 else if (dtc.DataType == typeof(System.Data.SqlTypes.SqlDateTime))
-                                    olddata = ((System.Data.SqlTypes.SqlDateTime)dr[dtc.ColumnName]).Value.ToString("yyyy-MM-dd HH:mm:ss");
+                                    cellText = ((System.Data.SqlTypes.SqlDateTime)dr[dtc.ColumnName]).Value.ToString("yyyy-MM-dd HH:mm:ss");
                                 else if (dtc.DataType == typeof(System.Data.SqlTypes.SqlDecimal))
-                                    olddata = ((System.Data.SqlTypes.SqlDecimal)dr[dtc.ColumnName]).Value.ToString().Replace(",", ".");
+                                    cellText = ((System.Data.SqlTypes.SqlDecimal)dr[dtc.ColumnName]).Value.ToString().Replace(",", ".");
                                 else if (dtc.DataType == typeof(byte[]))
-                                    olddata = Convert.ToBase64String((byte[])dr[dtc.ColumnName]);
+                                    cellText = Convert.ToBase64String((byte[])dr[dtc.ColumnName]);
                                 else
-                                    olddata = dr[dtc.ColumnName].ToString();
+                                    cellText = dr[dtc.ColumnName].ToString();
                                 writer.WriteStartElement(dtc.ColumnName);
-                                writer.WriteString(CleanInvalidXmlChars(olddata));
+                                writer.WriteString(CleanInvalidXmlChars(cellText));
                                 writer.WriteFullEndElement();
                                 
                             }
