@@ -155,9 +155,9 @@ namespace XmlCommunicator
             newFilterRecord.Attribute = newAttribute;
 
             _Items.Add(newFilterRecord);
+        }
 
         #endregion Metody
-        }
 
         internal virtual void WriteFilter(XmlWriter wr)
         {
