@@ -48,7 +48,7 @@ namespace XmlCommunicator.Tests
     }
 
     /// <summary>
-    /// Jobs J1–J15 through the library's public calls against the stand-in server.
+    /// The server jobs through the library's public calls against the stand-in server.
     /// </summary>
     public class ServerTests : IClassFixture<ServerFixture>
     {
@@ -87,7 +87,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J1FindsActiveServerAndProfiles()
+        public void FindsActiveServerAndProfiles()
         {
             string active = XmlConnector.GetActiveServer(_Url);
             Assert.Equal(_Url, active);
@@ -109,7 +109,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J2LogsOnAndReusesLiveToken()
+        public void LogsOnAndReusesLiveToken()
         {
             XmlConnector c = new XmlConnector(_Url, "DEMO", "jan", "heslo", "EN");
             c.Connect();
@@ -129,14 +129,14 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J2WrongPasswordOrProfileThrows()
+        public void WrongPasswordOrProfileThrows()
         {
             Assert.Throws<XmlConnector.XmlConnectorException>(() => new XmlConnector(_Url, "DEMO", "jan", "spatne").Connect());
             Assert.Throws<XmlConnector.XmlConnectorException>(() => new XmlConnector(_Url, "NONE", "jan", "heslo").Connect());
         }
 
         [Fact]
-        public void J2DeadTokenReusedLogsOnAnew()
+        public void DeadTokenReusedLogsOnAnew()
         {
             XmlConnector c = Connector();
             string dead = c.SessionToken;
@@ -148,7 +148,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J3KeepsAliveAndLogsOffWhenIdle()
+        public void KeepsAliveAndLogsOffWhenIdle()
         {
             XmlConnector c = new XmlConnector(_Url, "DEMO", "jan", "heslo", 1);
             c.Connect();
@@ -164,7 +164,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J4LogsOff()
+        public void LogsOff()
         {
             XmlConnector c = Connector();
             string token = c.SessionToken;
@@ -174,7 +174,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J5DomainSignOn()
+        public void DomainSignOn()
         {
             try
             {
@@ -201,7 +201,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J6SendsRawXmlAndRepeatsItAfterLostSession()
+        public void SendsRawXmlAndRepeatsItAfterLostSession()
         {
             XmlConnector c = new XmlConnector(_Url, "DEMO", "jan", "heslo");
             string answer = c.ProcessXml("<DELETE><RECORD CLASSID=\"60\" SUBJECTID=\"999999\"/></DELETE>");
@@ -216,7 +216,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J7InsertsAndUpdatesRecords()
+        public void InsertsAndUpdatesRecords()
         {
             XmlConnector c = Connector();
             int other = Save(c, 71, 0);
@@ -260,7 +260,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J8DeletesRecordsAndFailsOnMissingOne()
+        public void DeletesRecordsAndFailsOnMissingOne()
         {
             XmlConnector c = Connector();
             int id = Save(c, 80, 0, "Name", "Jan");
@@ -277,7 +277,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J9PrintsRecordsWithAuditlog()
+        public void PrintsRecordsWithAuditlog()
         {
             XmlConnector c = Connector();
             int id = Save(c, 90, 0);
@@ -298,7 +298,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J10RunsFunction()
+        public void RunsFunction()
         {
             XmlConnector c = Connector();
             XMLRunArgs args = new XMLRunArgs(12, 100);
@@ -333,7 +333,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J11AdHocFilterSelectsRecords()
+        public void AdHocFilterSelectsRecords()
         {
             XmlConnector c = Connector();
             int low = Save(c, 110, 0, "Qty", "1");
@@ -356,7 +356,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J12SearchesByFilterSortOrderAndConditions()
+        public void SearchesByFilterSortOrderAndConditions()
         {
             XmlConnector c = Connector();
             int a = Save(c, 120, 3, "Name", "Anna", "Qty", "9");
@@ -383,7 +383,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J13SavesBuiltMessageAndThrowsOnFailure()
+        public void SavesBuiltMessageAndThrowsOnFailure()
         {
             XmlConnector c = Connector();
             int owner = Save(c, 131, 0);
@@ -402,7 +402,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J14QueriesClassIntoTable()
+        public void QueriesClassIntoTable()
         {
             XmlConnector c = Connector();
             int jan = Save(c, 140, 0, "Name", "Jan", "City", "Brno");
@@ -419,7 +419,7 @@ namespace XmlCommunicator.Tests
         }
 
         [Fact]
-        public void J15RetrievesRecordOrNewOne()
+        public void RetrievesRecordOrNewOne()
         {
             XmlConnector c = Connector();
             int id = Save(c, 150, 3, "Name", "Jan");
